@@ -1,0 +1,12 @@
+namespace DrasaNia.Infrastructure.Interfaces
+{
+    /// <summary>
+    /// Main window contract shared by screens, giving them file handling and settings persistence.
+    /// </summary>
+    public interface IShellViewModel
+    {
+        IFilesManager FilesManager { get; set; }
+        string ApplicationDataDirectory { get; set; }
+        void SaveApplicationData();
+    }
+}
