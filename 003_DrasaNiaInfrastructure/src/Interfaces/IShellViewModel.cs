@@ -1,3 +1,5 @@
+using DrasaNia.Log4netLoggerService;
+
 namespace DrasaNia.Infrastructure.Interfaces
 {
     /// <summary>
@@ -7,6 +9,8 @@ namespace DrasaNia.Infrastructure.Interfaces
     {
         IFilesManager FilesManager { get; set; }
         string ApplicationDataDirectory { get; set; }
+        IApplicationData ApplicationData { get; }
+        ILoggerService LoggerService { get; }
         void SaveApplicationData();
     }
 }
