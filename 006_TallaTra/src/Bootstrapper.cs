@@ -1,11 +1,12 @@
 using DrasaNia.Facade;
 using DrasaNia.Infrastructure.Interfaces;
+using DrasaNia.Log4netLoggerService;
 using DrasaNia.ServiceAgents;
 using DrasaNia.ServiceAgents.Contracts;
 using DrasaNia.Windows.Classes;
 using DrasaNia.Windows.ViewModels;
 using TallaTra;
-using TallaTra.UserControls;
+using TallaTra.Views;
 using TallaTra.ViewModels;
 using Microsoft.Practices.Prism;
 using Microsoft.Practices.Prism.Logging;
@@ -53,6 +54,8 @@ namespace TallaTra
 			// its own.
 			Container.RegisterType<IWebClientService, RenlerixHttpClientService>(new Unity.HierarchicalLifetimeManager());
 			Container.RegisterType<IShellViewModel, ShellViewModel>(new Unity.ContainerControlledLifetimeManager());
+			// The service agent and the Facade log through the shell's logger.
+			Container.RegisterType<ILoggerService>(new InjectionFactory(c => c.Resolve<IShellViewModel>().LoggerService));
 
 			// FilesManager and MainViewModel are single shared instances for the whole
 			// application.

@@ -1,9 +1,6 @@
 using DrasaNia.Facade;
-using DrasaNia.Facade.Exceptions;
 using DrasaNia.Infrastructure.Classes;
 using DrasaNia.Infrastructure.Interfaces;
-using DrasaNia.Models.Aggregates.Dalrilia.ViewModels;
-using DrasaNia.Models.Aggregates.Facade.ViewModels;
 using TallaTra.Utils;
 using TallaTra.Views;
 using Microsoft.Practices.Prism.Commands;
