@@ -31,7 +31,8 @@ namespace DrasaNia.Facade
         private readonly object startLock = new object();
         private Action<FacadeMessage> callback;
         private CancellationTokenSource getFilesCancellation;
-        private int fetchDelay;
+        // Seconds between rounds, until the pod client gives its own.
+        private int fetchDelay = 60;
 
         public Facade(IWebClientService webClientService, IFilesManager filesManager, ILoggerService loggerService)
         {
