@@ -69,9 +69,9 @@ namespace DrasaNia.Tests
             return facade;
         }
 
-        private static RenlerixHttpClientService NewClient(string password = PASSWORD, string companyKey = null)
+        private RenlerixHttpClientService NewClient(string password = PASSWORD, string companyKey = null)
         {
-            var client = new RenlerixHttpClientService(new Logger4NetService(Path.GetTempPath()));
+            var client = new RenlerixHttpClientService(new Logger4NetService(Path.Combine(service.Root, "logs")));
             client.WebApiUri = ConfigurationManager.AppSettings["renlerixWebApiUri"];
             client.SetCompanyKey(companyKey ?? ConfigurationManager.AppSettings["SoftwareCompanyKey"]);
             client.SetCredentials(LOGIN, password);
