@@ -37,7 +37,7 @@ namespace TallaTra.ViewModels
 			{
 				string resource = RESOURCE + message.MessageCode.ToString();
 				
-				string msg = LocExtension.GetLocalizedValue<string>(resource, null, null);
+				string msg = LocExtension.GetLocalizedValue<string>(resource);
 
 				// When no translation exists, the text already formatted by the facade is shown.
 				if (string.IsNullOrEmpty(msg))
