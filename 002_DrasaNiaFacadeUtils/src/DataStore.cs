@@ -84,8 +84,7 @@ namespace DrasaNia.Facade.Utils
             // The assembly full name is the DPAPI entropy, so a change of assembly version or
             // identity leaves earlier saved credentials unreadable.
             byte[] stringBytes = Encoding.ASCII.GetBytes(Assembly.GetExecutingAssembly().FullName);
-            // ASCII encoding turns any non-ASCII character in the JSON into "?" before encryption.
-            byte[] toBeProtected = Encoding.ASCII.GetBytes(str);
+            byte[] toBeProtected = Encoding.UTF8.GetBytes(str);
             // CurrentUser scope means only the same Windows user can decrypt the file.
             string result = Convert.ToBase64String(ProtectedData.Protect(toBeProtected, stringBytes, DataProtectionScope.CurrentUser));
             return result;
@@ -97,7 +96,7 @@ namespace DrasaNia.Facade.Utils
 
             byte[] encryptedBytes = Convert.FromBase64String(str);
             byte[] stringBytes = Encoding.ASCII.GetBytes(Assembly.GetExecutingAssembly().FullName);
-            string result = Encoding.ASCII.GetString(ProtectedData.Unprotect(encryptedBytes, stringBytes, DataProtectionScope.CurrentUser));
+            string result = Encoding.UTF8.GetString(ProtectedData.Unprotect(encryptedBytes, stringBytes, DataProtectionScope.CurrentUser));
             return result;
         }
     }

@@ -54,9 +54,7 @@ namespace DrasaNia.ServiceAgents
         {
             var httpClient = new HttpClient();
             httpClient.BaseAddress = new Uri( WebApiUri );
-            // ASCII encoding turns any non-ASCII character in the user name or password into '?',
-            // so such credentials reach the server altered.
-            byte[] byteArray = Encoding.ASCII.GetBytes( string.Format( "{0}:{1}", UserName, Password ));
+            byte[] byteArray = Encoding.UTF8.GetBytes( string.Format( "{0}:{1}", UserName, Password ));
             httpClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue( "Basic", 
                                                                                             Convert.ToBase64String( byteArray ));
             httpClient.DefaultRequestHeaders.Add( "X-Software-Company", CompanyKey );

@@ -117,7 +117,7 @@ namespace DrasaNia.Stubs.DeliveryService
             if (match.Success)
                 return data.tokens.TryGetValue(match.Groups[1].Value, out var credentials) ? credentials : throw NotFound("Unknown token.");
 
-            var pod = data.pods.FirstOrDefault(p => request.Headers["Authorization"] == "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(p.credentials.username + ":" + p.credentials.password)))
+            var pod = data.pods.FirstOrDefault(p => request.Headers["Authorization"] == "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(p.credentials.username + ":" + p.credentials.password)))
                 ?? throw new ServiceError(HttpStatusCode.Unauthorized, "Invalid username/password.");
             if (path == "/v2/delivery/pod-client/") return pod.pod_client;
             if (path == "/v2/fiduciaries/") return pod.fiduciaries;

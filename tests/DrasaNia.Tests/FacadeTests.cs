@@ -105,6 +105,11 @@ namespace DrasaNia.Tests
             Assert.True(restarted.AreSetCredentials);
             restarted.GetPodClient();
             Assert.Equal(42, restarted.PodClientId);
+
+            facade.GetCredentials("token-pod-0043");
+            var accented = NewFacade(data);
+            accented.GetPodClient();
+            Assert.Equal(43, accented.PodClientId);
         }
 
         [Fact]
