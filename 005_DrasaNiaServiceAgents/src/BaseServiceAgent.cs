@@ -73,8 +73,14 @@ namespace DrasaNia.ServiceAgents
                 if (response != null && response.Content != null && !response.IsSuccessStatusCode)
                 {
                     // The error body is read as RenlerixHttpError, and its Detail is both logged
-                    // and carried by the exception.
-                    detail =  response.Content.ReadAsAsync<RenlerixHttpError>().Result.Detail;
+                    // and carried by the exception; an empty or other body leaves it empty.
+                    try
+                    {
+                        detail = response.Content.ReadAsAsync<RenlerixHttpError>().Result?.Detail ?? String.Empty;
+                    }
+                    catch (Exception)
+                    {
+                    }
                     loggerService.LogException(String.Format("{0} {1}", response.StatusCode.ToString(), detail));
                 }
                 // The status name becomes the error code, e.g. "InternalServerError".
@@ -149,7 +155,13 @@ namespace DrasaNia.ServiceAgents
                 string detail = String.Empty;
                 if (response != null && response.Content != null && !response.IsSuccessStatusCode)
                 {
-                    detail = response.Content.ReadAsAsync<RenlerixHttpError>().Result.Detail;
+                    try
+                    {
+                        detail = response.Content.ReadAsAsync<RenlerixHttpError>().Result?.Detail ?? String.Empty;
+                    }
+                    catch (Exception)
+                    {
+                    }
                     loggerService.LogException(String.Format("{0} {1}", response.StatusCode.ToString(), detail));
                 }
                 throw new HttpServiceException(response.StatusCode.ToString(), detail);

@@ -4,6 +4,7 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Threading;
 using DrasaNia.Exceptions;
 using DrasaNia.Facade;
@@ -209,6 +210,35 @@ namespace DrasaNia.Tests
 
             var missingFile = Assert.Throws<HttpServiceException>(() => NewClient().GetFile("download", Guid.NewGuid(), "pdf"));
             Assert.Equal("NotFound", missingFile.Code);
+
+            // A gateway in front of the service answers with no error body, or one of its own.
+            var gateway = new HttpListener();
+            gateway.Prefixes.Add("http://localhost:8643/");
+            gateway.Start();
+            string body = null;
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var response = gateway.GetContext().Response;
+                        response.StatusCode = 502;
+                        if (body != null) response.OutputStream.Write(Encoding.UTF8.GetBytes(body), 0, body.Length);
+                        response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+            var client = NewClient();
+            client.WebApiUri = "http://localhost:8643/";
+            foreach (var errorBody in new[] { null, "<html>Bad Gateway</html>" })
+            {
+                body = errorBody;
+                Assert.Equal("BadGateway", Assert.Throws<HttpServiceException>(() => client.GetFiduciaries()).Code);
+                Assert.Equal("BadGateway", Assert.Throws<HttpServiceException>(() => client.SetFeedOffset("download", 101, Guid.NewGuid())).Code);
+            }
+            gateway.Close();
         }
 
         [Fact]
