@@ -22,8 +22,8 @@ namespace TallaTra.Utils
             {
                 // OpenSubKey returns null when the Run key is missing, and GetValue on it would
                 // then throw a NullReferenceException.
-                var key = Registry.CurrentUser.OpenSubKey(REG_STARTUP_PATH, true);
-                return key.GetValue(APP_REG_STARTUP_KEY) != null;
+                using (var key = Registry.CurrentUser.OpenSubKey(REG_STARTUP_PATH, true))
+                    return key.GetValue(APP_REG_STARTUP_KEY) != null;
             }
         }
 
@@ -38,9 +38,9 @@ namespace TallaTra.Utils
                 // name, so the two must refer to the same executable.
                 string exePath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), exeName);
 
-                RegistryKey rkApp = Registry.CurrentUser.OpenSubKey(REG_STARTUP_PATH, true);
-                // Add the value in the registry so that the application runs at startup
-                rkApp.SetValue(APP_REG_STARTUP_KEY, exePath);
+                using (RegistryKey rkApp = Registry.CurrentUser.OpenSubKey(REG_STARTUP_PATH, true))
+                    // Add the value in the registry so that the application runs at startup
+                    rkApp.SetValue(APP_REG_STARTUP_KEY, exePath);
                 loggerService.LogInfo($"Add to the registry {APP_REG_STARTUP_KEY} {exePath}");
             }
             catch (Exception ex)
@@ -54,12 +54,12 @@ namespace TallaTra.Utils
         {
             try
             {
-                var rkApp = Registry.CurrentUser.OpenSubKey(REG_STARTUP_PATH, true);
-                if (rkApp.GetValue(APP_REG_STARTUP_KEY) != null)
-                {
-                    rkApp.DeleteValue(APP_REG_STARTUP_KEY);
-                    loggerService.LogInfo($"Delete from to the registry {APP_REG_STARTUP_KEY}");
-                }
+                using (var rkApp = Registry.CurrentUser.OpenSubKey(REG_STARTUP_PATH, true))
+                    if (rkApp.GetValue(APP_REG_STARTUP_KEY) != null)
+                    {
+                        rkApp.DeleteValue(APP_REG_STARTUP_KEY);
+                        loggerService.LogInfo($"Delete from to the registry {APP_REG_STARTUP_KEY}");
+                    }
             }
             catch (Exception ex)
             {
@@ -80,6 +80,11 @@ namespace TallaTra.Utils
             ProcessStartInfo startInfo = new ProcessStartInfo();
 
             startInfo.FileName = updaterPath;
+            if (!File.Exists(startInfo.FileName))
+            {
+                loggerService.LogInfo($"Unable to find updater {startInfo.FileName}");
+                return false;
+            }
             startInfo.Arguments = "/justcheck";
             Process UpdaterProcess = new Process { StartInfo = startInfo, EnableRaisingEvents = true };
             UpdaterProcess.Exited += new EventHandler((sender, e) =>

@@ -21,8 +21,9 @@ namespace TallaTra.ViewModels
 			this.message = message;
 
 			// Any change on the localization dictionary, culture included, raises Message again so
-			// the text follows the current language.
-			LocalizeDictionary.Instance.PropertyChanged += Current_InputLanguageChanged;
+			// the text follows the current language. The handler is weak, so the dictionary does not
+			// keep this view model alive.
+			PropertyChangedEventManager.AddHandler(LocalizeDictionary.Instance, Current_InputLanguageChanged, string.Empty);
 		}
 
 		private void Current_InputLanguageChanged(object sender, PropertyChangedEventArgs e)

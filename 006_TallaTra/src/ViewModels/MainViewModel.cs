@@ -99,16 +99,15 @@ namespace TallaTra.ViewModels
         public string SelectedLanguage
         {
             get => ShellViewModel.ApplicationData.Language;
-            // The value assigned here is a short code such as "FR", and it is both stored and
-            // passed straight to GetCultureInfo, while the constructor converts through
-            // LanguageDictionary first.
+            // The value assigned here is a short code such as "FR": it is stored as is, and
+            // converted through LanguageDictionary to a culture, as in the constructor.
             set
             {
                 if (value != ShellViewModel.ApplicationData.Language)
                 {
                     ShellViewModel.ApplicationData.Language = value;
                     ExecuteMethod(() => ShellViewModel.SaveApplicationData());
-                    WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture = System.Globalization.CultureInfo.GetCultureInfo(value);
+                    WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture = System.Globalization.CultureInfo.GetCultureInfo(LanguageDictionary[value]);
                     OnPropertyChanged(()=>SelectedLanguage);
                 }
             }
@@ -401,7 +400,7 @@ namespace TallaTra.ViewModels
                     {
                         Token = string.Empty;
                         AreSetCredentials = true;
-                        this.PopupFrameMessages.Clear();
+                        System.Windows.Application.Current.Dispatcher.Invoke(() => this.PopupFrameMessages.Clear());
                         LoadDalriliaAccounts();
                     }
                 });
