@@ -1,5 +1,5 @@
-// Stand-in for the delivery web service that RenlerixHttpClientService (part 005) calls, which
-// can't be had here. It serves the pods of its JSON data file on HttpListener: credentials for a
+// Stand-in for the delivery web service that RenlerixHttpClientService calls, which can't be
+// had here. It serves the pods of its JSON data file on HttpListener: credentials for a
 // token, the pod client, fiduciaries, feeds after their offset, and files. Offsets live in memory.
 // Usage: mono DeliveryService.exe <port> <data.json>
 using System;

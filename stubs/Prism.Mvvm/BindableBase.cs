@@ -1,5 +1,6 @@
 // Stand-in for Prism 5's BindableBase (package Prism.Mvvm 1.1.1, not served off Windows): only the
-// members this project calls, so part 003 builds and runs here. On Windows the real package is used.
+// members this project calls, so DrasaNia.Infrastructure builds and runs here. On Windows the real
+// package is used.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
