@@ -173,7 +173,7 @@ namespace DrasaNia.Facade.Utils
             var paths = new List<string>();
             // The client code is always the first folder level.
             paths.Add(ToPathSegment(client.ClientCode));
-            var meta = feedEntry.metadata; ;
+            var meta = feedEntry.metadata;
             switch (feedEntry.document_model)
             {
                 case CODA:
