@@ -83,10 +83,10 @@ namespace DrasaNia.Facade.Utils
 
             // The assembly full name is the DPAPI entropy, so a change of assembly version or
             // identity leaves earlier saved credentials unreadable.
-            byte[] stringBytes = Encoding.ASCII.GetBytes(Assembly.GetExecutingAssembly().FullName);
+            byte[] entropy = Encoding.ASCII.GetBytes(Assembly.GetExecutingAssembly().FullName);
             byte[] toBeProtected = Encoding.UTF8.GetBytes(str);
             // CurrentUser scope means only the same Windows user can decrypt the file.
-            string result = Convert.ToBase64String(ProtectedData.Protect(toBeProtected, stringBytes, DataProtectionScope.CurrentUser));
+            string result = Convert.ToBase64String(ProtectedData.Protect(toBeProtected, entropy, DataProtectionScope.CurrentUser));
             return result;
         }
 
@@ -95,8 +95,8 @@ namespace DrasaNia.Facade.Utils
             if (string.IsNullOrEmpty(str)) return string.Empty;
 
             byte[] encryptedBytes = Convert.FromBase64String(str);
-            byte[] stringBytes = Encoding.ASCII.GetBytes(Assembly.GetExecutingAssembly().FullName);
-            string result = Encoding.UTF8.GetString(ProtectedData.Unprotect(encryptedBytes, stringBytes, DataProtectionScope.CurrentUser));
+            byte[] entropy = Encoding.ASCII.GetBytes(Assembly.GetExecutingAssembly().FullName);
+            string result = Encoding.UTF8.GetString(ProtectedData.Unprotect(encryptedBytes, entropy, DataProtectionScope.CurrentUser));
             return result;
         }
     }

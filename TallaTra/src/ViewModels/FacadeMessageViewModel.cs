@@ -23,10 +23,10 @@ namespace TallaTra.ViewModels
 			// Any change on the localization dictionary, culture included, raises Message again so
 			// the text follows the current language. The handler is weak, so the dictionary does not
 			// keep this view model alive.
-			PropertyChangedEventManager.AddHandler(LocalizeDictionary.Instance, Current_InputLanguageChanged, string.Empty);
+			PropertyChangedEventManager.AddHandler(LocalizeDictionary.Instance, LocalizeDictionary_PropertyChanged, string.Empty);
 		}
 
-		private void Current_InputLanguageChanged(object sender, PropertyChangedEventArgs e)
+		private void LocalizeDictionary_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			OnPropertyChanged(() => Message);
 		}
